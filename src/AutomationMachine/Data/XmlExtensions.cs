@@ -1,0 +1,44 @@
+using System.Linq;
+using System.Xml.Linq;
+
+namespace AutomationMachine.Data
+{
+    /// <summary>
+    /// Removes namespaces by rebuilding elements with local names only.
+    /// </summary>
+    public static class XmlExtensions
+    {
+        private static XElement RemoveAllNamespaces(XElement xmlDocument)
+        {
+            // Leaf elements keep their value and attributes, including any xmlns attributes.
+            if (!xmlDocument.HasElements)
+            {
+                var xElement = new XElement(xmlDocument.Name.LocalName)
+                {
+                    Value = xmlDocument.Value
+                };
+
+                foreach (var attribute in xmlDocument.Attributes())
+                {
+                    xElement.Add(attribute);
+                }
+
+                return xElement;
+            }
+            // Non-leaf elements keep only their child elements. Their attributes and direct text
+            // are dropped.
+            return new XElement(xmlDocument.Name.LocalName, xmlDocument.Elements().Select(RemoveAllNamespaces));
+        }
+
+        public static XDocument RemoveAllNamespaces(this XDocument document)
+        {
+            var xml = new XDocument();
+
+            // Only the root is copied, so the declaration, comments and processing instructions
+            // are lost. A document with no root throws.
+            xml.Add(RemoveAllNamespaces(document.Root));
+
+            return xml;
+        }
+    }
+}

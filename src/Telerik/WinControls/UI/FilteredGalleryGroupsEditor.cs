@@ -1,0 +1,93 @@
+namespace Telerik.WinControls.UI {
+    using System;
+    using System.ComponentModel;
+    using System.ComponentModel.Design;
+    using System.Drawing.Design;
+    using System.Security.Permissions;
+    using System.Windows.Forms;
+    using System.Windows.Forms.Design;
+    using Telerik.WinControls;
+
+    /// <summary>
+    /// Represents an editor class for the FilteredGroups.
+    /// </summary>
+    [PermissionSet(SecurityAction.LinkDemand, Name = "FullTrust")]
+    [SecurityPermission(SecurityAction.Demand, Flags = SecurityPermissionFlag.UnmanagedCode)]
+    public partial class FilteredGalleryGroupsEditor : UITypeEditor {
+        /// <summary>
+        /// Edits the specified object's value using the editor style indicated by the <see cref="UITypeEditor.GetEditStyle"/> method.
+        /// </summary>
+        /// <param name="context">An <see cref="System.ComponentModel.ITypeDescriptorContext"/> that can be used to gain additional context information.</param>
+        /// <param name="provider">An <see cref="System.IServiceProvider"/> that this editor can use to obtain services.</param>
+        /// <param name="value">The object to edit.</param>
+        /// <returns>
+        /// The new value of the object. If the value of the object has not changed, this should return the same object it was passed.
+        /// </returns>
+        public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
+            // Without a provider there are no designer services to open the dialog or record the
+            // change, so the value is handed back untouched.
+            if (provider != null) {
+                IWindowsFormsEditorService service1 = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
+                ITypeDiscoveryService service2 = (ITypeDiscoveryService)provider.GetService(typeof(ITypeDiscoveryService));
+                IDesignerHost host = (IDesignerHost)provider.GetService(typeof(IDesignerHost));
+                IComponentChangeService componentChangeSvc = (IComponentChangeService)provider.GetService(typeof(IComponentChangeService));
+                ISelectionService service3 = (ISelectionService)provider.GetService(typeof(ISelectionService));
+                // The editor service is the only one required before continuing; the dialog cannot
+                // be shown without it.
+                if (service1 == null) {
+                    return value;
+                }
+                RadItemOwnerCollection itemOwnerCollection = value as RadItemOwnerCollection;
+                RadGalleryGroupFilter instance = context.Instance as RadGalleryGroupFilter;
+                RadGalleryElement radGroupElement = null;
+                // Both the edited value and the edited component must have the expected types,
+                // otherwise the value is returned unchanged.
+                if (itemOwnerCollection == null || instance == null) {
+                    return value;
+                }
+                // A filter with no owner takes the designer's primary selection as its owner; this
+                // cast is unchecked, so a selection that is not a gallery element throws here.
+                if (instance.Owner == null && service3 != null && service3.PrimarySelection != null) {
+                    instance.Owner = (RadGalleryElement)service3.PrimarySelection;
+                }
+                radGroupElement = instance.Owner;
+                // With no owner still set, the dialog has no gallery to list items from, so
+                // nothing is edited.
+                if (radGroupElement == null) {
+                    return value;
+                }
+                // The dialog is created once and reused on later edits by this editor instance.
+                if (this.filteredItemsUI == null) {
+                    this.filteredItemsUI = new FilteredItemsEditorUI();
+                }
+                // Changing must be raised before the dialog alters anything so the designer can
+                // record the old state for undo; componentChangeSvc is used without a null check.
+                componentChangeSvc.OnComponentChanging(context.Instance, TypeDescriptor.GetProperties(context.Instance)["Items"]);
+                this.filteredItemsUI.Start(service1, service2, host, itemOwnerCollection, instance, radGroupElement);
+                // Only OK commits; on Cancel no Changed notification follows the Changing one, and
+                // the original value is returned.
+                if (service1.ShowDialog(this.filteredItemsUI) == DialogResult.OK) {
+                    this.filteredItemsUI.End();
+                    value = this.filteredItemsUI.Value;
+                    // Changed after End tells the designer the Items property now differs, so the
+                    // edit is serialized and can be undone.
+                    componentChangeSvc.OnComponentChanged(context.Instance, TypeDescriptor.GetProperties(context.Instance)["Items"], null, null);
+                    return value;
+                }
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// Gets the editor style used by the <see cref="UITypeEditor.EditValue(System.ComponentModel.ITypeDescriptorContext,System.IServiceProvider,object)"/> method.
+        /// </summary>
+        /// <param name="context">An <see cref="System.ComponentModel.ITypeDescriptorContext"/> that can be used to gain additional context information.</param>
+        /// <returns>
+        /// A <see cref="UITypeEditorEditStyle"/> enumeration value that is based upon the <see cref="System.ComponentModel.TypeConverter.GetStandardValuesSupported()"/> method from the <see cref="System.ComponentModel.TypeConverter"/> for the type of the property being edited and that aids the <see cref="UITypeEditor"/> in making a determination of what are appropriate editor style to use.
+        /// </returns>
+        public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context) {
+            // Modal makes the property grid show an ellipsis button that calls EditValue.
+            return UITypeEditorEditStyle.Modal;
+        }
+    }
+}
