@@ -67,9 +67,9 @@ namespace AutomationMachine.Data
         {
             string minus = (bytes < 0 ? "-" : "");
 
-            // A negative value is made positive here, but the thresholds below compare the signed
-            // value, so any negative input is printed as bytes.
-            double readable = (bytes < 0 ? -bytes : bytes);
+            // A negative value is made positive here, so the thresholds below compare its size.
+            bytes = Math.Abs(bytes);
+            double readable = bytes;
 
             string ext;
             if (bytes >= 0x1000000000000000) // Exabyte

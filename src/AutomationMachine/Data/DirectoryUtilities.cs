@@ -117,15 +117,14 @@ namespace AutomationMachine.Data
                     throw new DirectoryNotFoundException($"Can't find file with path {filePath}");
                 }
 
-                // The relative path is that of the containing folder, not of the file, and is
-                // empty for files at the top. It assumes directoryPath has no trailing separator
-                // and is written exactly as the enumerated paths are.
-                var relativePath = fileInfo.DirectoryName.Substring(directoryPath.Length);
+                // The relative path is that of the file. It assumes directoryPath has no trailing
+                // separator and is written exactly as the enumerated paths are.
+                var relativePath = fileInfo.FullName.Substring(directoryPath.Length);
 
                 filesMetaData.Add(new Tuple<string, DateTime, long>(relativePath, dateModified, fileSize));
             }
 
-            // Sorted by relative folder so two listings can be compared in order.
+            // Sorted by relative path so two listings can be compared in order.
             return filesMetaData.OrderBy(t => t.Item1).ToList();
         }
 

@@ -62,9 +62,10 @@ namespace AutomationMachine.Data
         private static IEnumerable<TSource> DistinctByImplementation<TSource, TKey>(IEnumerable<TSource> source, Func<TSource, TKey> keySelector, IEqualityComparer<TKey> comparer)
         {
             var knownKeys = new HashSet<TKey>(comparer);
-            // Keeps the first element for each key in source order. The key set is made once per
-            // call, so enumerating the result twice yields nothing the second time.
-            return source.Where(element => knownKeys.Add(keySelector(element)));
+            // Keeps the first element for each key in source order. The key set is made anew on
+            // each enumeration, so every enumeration yields the distinct items.
+            foreach (var element in source.Where(element => knownKeys.Add(keySelector(element))))
+                yield return element;
         }
     }
 }

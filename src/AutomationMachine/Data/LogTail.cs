@@ -146,8 +146,8 @@ namespace AutomationMachine.Data
                     {
                         var offset = GetOffset(filePath);
                         //Reset starting offset if the file is smaller then offset (file was overwritten from start)
-                        if (offset >= reader.BaseStream.Length)
-                            offset = reader.BaseStream.Length - 1;
+                        if (offset > reader.BaseStream.Length)
+                            offset = 0;
                         if (offset < reader.BaseStream.Length)
                         {
                             reader.BaseStream.Seek(offset, SeekOrigin.Begin);

@@ -20,11 +20,10 @@ namespace AutomationMachine.Data
             //generate default name, for example: Common Files, Common Files (1), Common Files (2), Common Files (3) all the way to unlimited.
             while (nameExistsAction(name))
             {
-                // A name ending in "-Copy (n-1)" has that suffix stripped before the next number
-                // is added. Other names just get " (n)" appended to the previous result, e.g. "A"
-                // becomes "A (1)" and then "A (1) (2)". The loop ends only when the callback
-                // returns false.
-                string NewName = string.Format("{0} ({1})", (name.EndsWith(string.Format("-Copy ({0})", CopyIndex - 1)) ? name.Substring(0, name.LastIndexOf(string.Format(" ({0})", CopyIndex - 1))) : name), CopyIndex);
+                // A name ending in " (n-1)" has that suffix stripped before the next number is
+                // added, e.g. "A" becomes "A (1)" and then "A (2)". The loop ends only when the
+                // callback returns false.
+                string NewName = string.Format("{0} ({1})", (name.EndsWith(string.Format(" ({0})", CopyIndex - 1)) ? name.Substring(0, name.LastIndexOf(string.Format(" ({0})", CopyIndex - 1))) : name), CopyIndex);
                 name = NewName;
                 CopyIndex++;
             }
