@@ -113,8 +113,9 @@ namespace PatchWizard
             }
 
             // This handler runs while the state is still changing, so Checked still holds the old
-            // value. A checked box here means backups are being turned off.
-            if (enableBackupsCheckBox.Checked)
+            // value. A checked box here means backups are being turned off, unless the change was
+            // cancelled: then the old state stays, and the title follows the state that results.
+            if (enableBackupsCheckBox.Checked != e.Cancel)
                 Text = $"{_mainFormText} - {Resources.NotificationBackupsDisabled}";
             else
                 Text = _mainFormText;
@@ -280,6 +281,7 @@ namespace PatchWizard
 
                     //Check for running instances of Automation Machine.
                     CheckRunningInstances();
+                    CheckRunningSmbInstances();
 
                     var progress = new Progress<ProgressInfo>(ReportProgress);
                     await Task.Run(() => _dataManager.InstallPatch(
@@ -576,6 +578,7 @@ namespace PatchWizard
                     row.Cells["IsChecked"].Value = (e.State == ToggleState.On);
                     _preventFiringValueChanging = false;
                 }
+                updateWizard.NextButton.Enabled = gridViewEnvironments.Rows.Any(row => (bool)row.Cells["IsChecked"].Value);
             }
         }
 

@@ -72,10 +72,11 @@ namespace Telerik.WinControls
                 int left = image == null ? 12 : 56;
                 if (image != null)
                     box.Controls.Add(new PictureBox { Image = image.ToBitmap(), Bounds = new Rectangle(12, 12, 32, 32) });
-                var label = new Label { Text = text, AutoSize = true, MaximumSize = new Size(420, 0), Location = new Point(left, 14) };
-                box.Controls.Add(label);
-                int width = Math.Max(left + label.PreferredSize.Width + 16, answers.Length * 81 + 20);
-                int top = Math.Max(56, label.PreferredSize.Height + 30);
+                // Long text wraps at 420 pixels.
+                var textSize = TextRenderer.MeasureText(text, box.Font, new Size(420, 0), TextFormatFlags.WordBreak);
+                box.Controls.Add(new Label { Text = text, Bounds = new Rectangle(new Point(left, 14), textSize + new Size(4, 4)) });
+                int width = Math.Max(left + textSize.Width + 20, answers.Length * 81 + 20);
+                int top = Math.Max(56, textSize.Height + 34);
                 for (int i = 0; i < answers.Length; i++)
                 {
                     var button = new Button { Text = answers[i].ToString(), DialogResult = answers[i], Bounds = new Rectangle(width - (answers.Length - i) * 81 - 6, top, 75, 23) };
