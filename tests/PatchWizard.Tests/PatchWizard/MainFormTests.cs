@@ -339,7 +339,8 @@ namespace PatchWizard.Tests.PatchWizard
                     w.Press("Cancel");
                     Assert.Equal(new[] { R.UpdateInProgressMessage }, w.Boxes);
                     Assert.True(w.Form.Visible);
-                    new Thread(() => new FileStream(w.Expected[0], FileMode.Open, FileAccess.Write).Dispose()).Start();
+                    // Another process writes, so Mono's own file sharing checks do not come between.
+                    Process.Start("sh", $"-c \": > '{w.Expected[0]}'\"");
                     w.Until(() => w.CanPress("Next"));
                 }, new[] { pipe }, "Web", "5.1.0.0", "Web Portal");
             }
