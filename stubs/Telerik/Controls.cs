@@ -149,14 +149,9 @@ namespace Telerik.WinControls.UI
 
     public class StateChangingEventArgs : CancelEventArgs
     {
-        public StateChangingEventArgs(ToggleState oldValue, ToggleState newValue, bool cancel) : base(cancel)
+        public StateChangingEventArgs(bool cancel) : base(cancel)
         {
-            OldValue = oldValue;
-            NewValue = newValue;
         }
-
-        public ToggleState OldValue { get; }
-        public ToggleState NewValue { get; }
     }
 
     public delegate void StateChangingEventHandler(object sender, StateChangingEventArgs args);
@@ -184,7 +179,7 @@ namespace Telerik.WinControls.UI
             {
                 if (value == _state)
                     return;
-                var args = new StateChangingEventArgs(_state, value, false);
+                var args = new StateChangingEventArgs(false);
                 ToggleStateChanging?.Invoke(this, args);
                 if (args.Cancel)
                     return;

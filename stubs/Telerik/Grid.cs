@@ -224,7 +224,7 @@ namespace Telerik.WinControls.UI
             get => Property?.GetValue(RowInfo.DataBoundItem);
             set
             {
-                var args = new ValueChangingEventArgs(value, Value);
+                var args = new ValueChangingEventArgs(value);
                 RowInfo.Grid.OnValueChanging(this, args);
                 if (!args.Cancel)
                     Write(value);
@@ -293,14 +293,12 @@ namespace Telerik.WinControls.UI
 
     public class ValueChangingEventArgs : CancelEventArgs
     {
-        public ValueChangingEventArgs(object newValue, object oldValue)
+        public ValueChangingEventArgs(object newValue)
         {
             NewValue = newValue;
-            OldValue = oldValue;
         }
 
         public object NewValue { get; }
-        public object OldValue { get; }
     }
 
     public delegate void ValueChangingEventHandler(object sender, ValueChangingEventArgs e);
@@ -528,7 +526,7 @@ namespace Telerik.WinControls.UI
             var editor = new RadCheckBoxEditor { Value = cell.Value };
             ActiveEditor = editor;
             _editedCell = cell;
-            var args = new ValueChangingEventArgs(!(editor.Value is true), editor.Value);
+            var args = new ValueChangingEventArgs(!(editor.Value is true));
             ValueChanging?.Invoke(editor, args);
             if (args.Cancel)
             {

@@ -75,13 +75,11 @@ namespace Telerik.WinControls.UI
 
     public class SelectedPageChangedEventArgs : EventArgs
     {
-        public SelectedPageChangedEventArgs(WizardPage previousPage, WizardPage selectedPage)
+        public SelectedPageChangedEventArgs(WizardPage selectedPage)
         {
-            PreviousPage = previousPage;
             SelectedPage = selectedPage;
         }
 
-        public WizardPage PreviousPage { get; }
         public WizardPage SelectedPage { get; }
     }
 
@@ -141,16 +139,16 @@ namespace Telerik.WinControls.UI
             set
             {
                 if (value != _selected && (value == null || Pages.Contains(value)))
-                    Select(_selected, value);
+                    Select(value);
             }
         }
 
-        private void Select(WizardPage previous, WizardPage page)
+        private void Select(WizardPage page)
         {
             _selected = page;
             PerformLayout();
             Invalidate();
-            SelectedPageChanged?.Invoke(this, new SelectedPageChangedEventArgs(previous, page));
+            SelectedPageChanged?.Invoke(this, new SelectedPageChangedEventArgs(page));
         }
 
         private RadElement AddButton(string text, out Button button, EventHandler click)
@@ -182,7 +180,7 @@ namespace Telerik.WinControls.UI
             if (page.ContentArea != null)
                 page.ContentArea.Visible = false;
             if (page == _selected)
-                Select(page, Pages.Count == 0 ? null : Pages[Math.Min(index, Pages.Count - 1)]);
+                Select(Pages.Count == 0 ? null : Pages[Math.Min(index, Pages.Count - 1)]);
             else
                 PerformLayout();
         }
