@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
@@ -28,8 +29,12 @@ namespace AutomationMachine.Data
             foreach (string processName in ProcessNames)
             {
                 var arrProcesses = Process.GetProcessesByName(processName);
+                // A process whose main module cannot be read (another user's, or of another
+                // bitness) cannot be checked and is left out.
                 processes.AddRange(
-                    arrProcesses.Where(p => !string.IsNullOrEmpty(p.MainModule.FileVersionInfo.ProductName) && !string.IsNullOrEmpty(p.MainModule.FileVersionInfo.CompanyName) && (p.MainModule.FileVersionInfo.ProductName.StartsWith("Automation Machine") || p.MainModule.FileVersionInfo.ProductName.StartsWith("Login AM")) && p.MainModule.FileVersionInfo.CompanyName.StartsWith("Login")));
+                    arrProcesses.Where(p => { try { return !string.IsNullOrEmpty(p.MainModule.FileVersionInfo.ProductName) && !string.IsNullOrEmpty(p.MainModule.FileVersionInfo.CompanyName) && (p.MainModule.FileVersionInfo.ProductName.StartsWith("Automation Machine") || p.MainModule.FileVersionInfo.ProductName.StartsWith("Login AM")) && p.MainModule.FileVersionInfo.CompanyName.StartsWith("Login"); } catch (Win32Exception) { return false; } }));
+                foreach (var process in arrProcesses.Except(processes))
+                    process.Dispose();
             }
             return processes.ToArray();
         }

@@ -16,9 +16,11 @@ namespace AutomationMachine.Data
             }
             using (var imgSream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
-                // The stream is closed on return while the image may still read from it, so
-                // callers should keep this in mind before drawing the image.
-                return Image.FromStream(imgSream);
+                // GDI+ reads from the stream for the image's lifetime, so the image gets a copy in
+                // memory that stays open after the file is closed.
+                var memoryStream = new MemoryStream();
+                imgSream.CopyTo(memoryStream);
+                return Image.FromStream(memoryStream);
             }
         }
     }

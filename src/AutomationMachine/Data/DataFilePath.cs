@@ -884,9 +884,9 @@ namespace AutomationMachine.Data
             try
             {
                 // Reads the remote machine's Common AppData (ProgramData) location from the
-                // Explorer shell folders key. The base key returned by OpenRemoteBaseKey is not
-                // disposed.
-                using (var remoteKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, computerName).OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ReadKey))
+                // Explorer shell folders key. Both keys are disposed.
+                using (var baseKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, computerName))
+                using (var remoteKey = baseKey.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ReadKey))
                 {
                     if (remoteKey != null)
                     {

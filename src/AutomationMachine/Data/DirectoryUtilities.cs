@@ -40,7 +40,8 @@ namespace AutomationMachine.Data
             var fileNameSplitByDot = filename.Split('.').Last();
 
             Guid parsedGuid;
-            if (Guid.TryParse(fileNameSplitByDot, out parsedGuid))
+            // A name that is only a GUID has no dot before it and is kept whole.
+            if (filename.Contains(".") && Guid.TryParse(fileNameSplitByDot, out parsedGuid))
             {
                 //replace the filename - clear the guid parts of it.
                 filename = filename.Replace(fileNameSplitByDot, "");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -21,7 +22,10 @@ namespace AutomationMachine.Data
         private string Path { get; set; }
         private DisplayLogAction DisplayLog { get; set; }
 
-        private readonly Dictionary<string, long> _offsets = new Dictionary<string, long>();
+        /// <summary>
+        /// Read and written from the watcher, timer and caller threads, so it is a concurrent one.
+        /// </summary>
+        private readonly IDictionary<string, long> _offsets = new ConcurrentDictionary<string, long>();
 
         private readonly IDisposable _subscription;
         /// <summary>
@@ -137,12 +141,13 @@ namespace AutomationMachine.Data
         private async Task<List<string>> ReadLines(string filePath)
         {
             var lines = new List<string>(); ;
-            // The file is shared for read and write so a log still being written can be read.
-            using (var fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            // A file deleted or locked before it is opened gives no lines.
+            try
             {
-                using (var reader = new StreamReader(fileStream))
+                // The file is shared for read and write so a log still being written can be read.
+                using (var fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
-                    try
+                    using (var reader = new StreamReader(fileStream))
                     {
                         var offset = GetOffset(filePath);
                         //Reset starting offset if the file is smaller then offset (file was overwritten from start)
@@ -164,11 +169,11 @@ namespace AutomationMachine.Data
                             }
                         }
                     }
-                    catch (Exception)
-                    {
-                        // ignored
-                    }
                 }
+            }
+            catch (Exception)
+            {
+                // ignored
             }
             return lines;
         }
@@ -176,9 +181,9 @@ namespace AutomationMachine.Data
         private void DisplayLogLines(string fileName, IReadOnlyCollection<string> lines, bool prepend = false)
         {
             if (lines.Count == 0) return;
-            // The display delegate runs on a thread-pool thread, so it has to marshal to the UI
-            // itself.
-            Task.Run(() => DisplayLog(fileName, lines, prepend));
+            // The display delegate runs on the thread that read the lines, in the order they were
+            // read, so it has to marshal to the UI itself.
+            DisplayLog(fileName, lines, prepend);
         }
 
         /// <summary>
@@ -190,8 +195,7 @@ namespace AutomationMachine.Data
         {
             try
             {
-                // The offsets dictionary is read here on a timer thread while reads may change it;
-                // the catch swallows any enumeration error.
+                // The offsets dictionary is read here on a timer thread while reads may change it.
                 foreach (var item in _offsets.Keys.Select(p => new FileInfo(p)))
                 {
                     item.Exists.ToString();
@@ -237,10 +241,12 @@ namespace AutomationMachine.Data
         }
 
         /// <summary>
-        /// The watcher and the timer are not disposed here, so Stop should be called first.
+        /// Releases the subscription, the watcher and the timer.
         /// </summary>
         public void Dispose()
         {
+            _watcher.Dispose();
+            _timer.Dispose();
             if (_subscription != null)
                 _subscription.Dispose();
             if (_firstFileSubject != null)

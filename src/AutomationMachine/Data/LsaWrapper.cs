@@ -18,11 +18,11 @@ namespace AutomationMachine.Data
    out IntPtr PolicyHandle);
 
         [DllImport("advapi32.dll", SetLastError = true, PreserveSig = true)]
-        static extern long LsaAddAccountRights(
+        static extern UInt32 LsaAddAccountRights(
         IntPtr PolicyHandle,
         IntPtr AccountSid,
         LSA_UNICODE_STRING[] UserRights,
-        long CountOfRights
+        UInt32 CountOfRights
         );
 
         [DllImport("advapi32")]
@@ -46,7 +46,7 @@ namespace AutomationMachine.Data
         static extern Int32 GetLastError();
 
         [DllImport("advapi32.dll")]
-        static extern long LsaNtStatusToWinError(long status);
+        static extern UInt32 LsaNtStatusToWinError(UInt32 status);
 
         /// <summary>
         /// Returns the Win32 code from the add step, which is 0 whenever the method returns
@@ -68,14 +68,14 @@ namespace AutomationMachine.Data
             // Both buffers are sized from the probe. If the probe filled nothing, the second
             // lookup fails and throws.
             domainName = new StringBuilder(cbdomainLength);
-            // Unmanaged memory that is released only by FreeSid at the end. Any throw before that
-            // point leaves it allocated.
+            // Unmanaged memory that is released only at the end. Any throw before that point
+            // leaves it allocated.
             sid = Marshal.AllocHGlobal(cbSid);
 
             if (!LookupAccountName(String.Empty, accountName, sid, ref cbSid,
                     domainName, ref cbdomainLength, ref use))
             {
-                winErrorCode = GetLastError();
+                winErrorCode = Marshal.GetLastWin32Error();
                 throw new Exception("LookupAccountName failed: " + winErrorCode);
             }
 
@@ -134,13 +134,14 @@ namespace AutomationMachine.Data
             myUserRight[0].Length = (ushort)(privilegeName.Length * 2);
             myUserRight[0].MaximumLength = (ushort)((privilegeName.Length + 1) * 2);
 
-            long myRightsCount = 1;
+            UInt32 myRightsCount = 1;
             winErrorCode = LsaNtStatusToWinError(LsaAddAccountRights(
                 policyHandle,
                 sid,
                 myUserRight,
                 myRightsCount
                 ));
+            Marshal.FreeHGlobal(myUserRight[0].Buffer);
             if (winErrorCode != 0)
             {
                 throw new Exception("LsaAddAccountRights failed: " + winErrorCode);
@@ -152,7 +153,7 @@ namespace AutomationMachine.Data
             // close the policy
             LsaClose(policyHandle);
             // The handle is closed and the SID freed only on the success path.
-            FreeSid(sid);
+            Marshal.FreeHGlobal(sid);
 
             return winErrorCode;
         }

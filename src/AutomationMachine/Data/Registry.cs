@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using System.IO;
 using System.Text;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
@@ -27,9 +29,10 @@ namespace AutomationMachine.Data
         }
 
         /// <summary>
-        /// Predefined handle value for HKEY_LOCAL_MACHINE. It is shared static state, so concurrent
-        /// callers of GetRegistryKeyInfo overwrite each other.
+        /// Predefined handle value of the hive that GetRegistryKeyInfo opens. Each thread has its
+        /// own, so concurrent callers do not overwrite each other.
         /// </summary>
+        [ThreadStatic]
         private static UIntPtr _hKey = new UIntPtr(0x80000002u);
         private static StringBuilder _classStr = new StringBuilder(255);
         /// <summary>
@@ -100,12 +103,16 @@ namespace AutomationMachine.Data
             {
                 _hKey = new UIntPtr(0x80000005u);
             }
+            else
+            {
+                throw new ArgumentException($"Unknown registry hive {keyParts[0]}", nameof(fullKey));
+            }
 
             // Open remote base key
-            var regKeyHKey = RegistryKey.OpenRemoteBaseKey((RegistryHive)(int)_hKey.ToUInt32(), machineName);
+            using var regKeyHKey = RegistryKey.OpenRemoteBaseKey((RegistryHive)(int)_hKey.ToUInt32(), machineName);
 
             // Open subkey
-            var regKey = regKeyHKey.OpenSubKey(keyParts[1]);
+            using var regKey = regKeyHKey.OpenSubKey(keyParts[1]) ?? throw new IOException($"Registry key {fullKey} does not exist");
 
             // Get handle
             var intPtr = regKey.Handle.DangerousGetHandle();
@@ -118,10 +125,12 @@ namespace AutomationMachine.Data
             UInt32 maxValueLength;
             UInt32 securityDescriptor;
             Int64 lastWriteTime;
-            // The return code is ignored, so on failure the out values are whatever the call left.
-            RegQueryInfoKey(new UIntPtr((ulong)intPtr.ToInt64()), out _classStr, ref _classSize,
+            // A failed query throws with its Win32 error code.
+            var result = RegQueryInfoKey(new UIntPtr((ulong)intPtr.ToInt64()), out _classStr, ref _classSize,
                 IntPtr.Zero, out subKeys, out maxSubKeyLength, out maxClassLength, out values, out maxValueNameLength,
                 out maxValueLength, out securityDescriptor, out lastWriteTime);
+            if (result != 0)
+                throw new Win32Exception(result);
 
             var key = new RegistryKeyInfo
             {

@@ -10,7 +10,8 @@ namespace AutomationMachine.Data
     {
         private static XElement RemoveAllNamespaces(XElement xmlDocument)
         {
-            // Leaf elements keep their value and attributes, including any xmlns attributes.
+            // Leaf elements keep their value and attributes, by local name and without the xmlns
+            // declarations.
             if (!xmlDocument.HasElements)
             {
                 var xElement = new XElement(xmlDocument.Name.LocalName)
@@ -18,9 +19,9 @@ namespace AutomationMachine.Data
                     Value = xmlDocument.Value
                 };
 
-                foreach (var attribute in xmlDocument.Attributes())
+                foreach (var attribute in xmlDocument.Attributes().Where(a => !a.IsNamespaceDeclaration))
                 {
-                    xElement.Add(attribute);
+                    xElement.Add(new XAttribute(attribute.Name.LocalName, attribute.Value));
                 }
 
                 return xElement;

@@ -57,13 +57,14 @@ namespace PatchWizard.Tests.AutomationMachine
         }
 
         [Theory]
-        [InlineData(".0f8fad5b-d9cb-469f-a165-70867728950e")]
-        [InlineData("")]
-        public void GetFilePathWithStrippedTrailingGuid_CopiesToTempWithoutGuid(string suffix)
+        [InlineData("r", ".0f8fad5b-d9cb-469f-a165-70867728950e")]
+        [InlineData("r", "")]
+        [InlineData("", "")]
+        public void GetFilePathWithStrippedTrailingGuid_CopiesToTempWithoutGuid(string prefix, string suffix)
         {
             using (var t = new TempDir())
             {
-                var name = "r" + Guid.NewGuid().ToString("N");
+                var name = prefix + Guid.NewGuid().ToString("N");
                 var copy = DirectoryUtilities.GetFilePathWithStrippedTrailingGuid(t.File(name + suffix + ".txt", "data"));
                 try
                 {

@@ -61,6 +61,24 @@ namespace PatchWizard.Tests.AutomationMachine
         }
 
         [Fact]
+        public void Start_SkipsALogDeletedBeforeItIsRead()
+        {
+            using (var t = new TempDir())
+            {
+                var log = t.File("a.log", "one\n");
+                var tail = Tail(t);
+                try
+                {
+                    tail.Start();
+                    File.Delete(log);
+                    t.File("b.log", "two\n");
+                    Assert.Equal(new[] { "two" }, Next("b.log"));
+                }
+                finally { tail.Stop(); tail.Dispose(); }
+            }
+        }
+
+        [Fact]
         public void IgnoreSystemScheduledEvent_PrependsNewestOtherLogOnceUntilItChanges()
         {
             using (var t = new TempDir())

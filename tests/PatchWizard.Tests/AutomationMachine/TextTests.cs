@@ -82,6 +82,7 @@ namespace PatchWizard.Tests.AutomationMachine
         [Theory]
         [InlineData("<r id='1'>t</r>", "<r id=\"1\">t</r>")]
         [InlineData("<r id='1'>t<c k='v'>u</c></r>", "<r><c k=\"v\">u</c></r>")]
+        [InlineData("<r xmlns='urn:r' xmlns:p='urn:p' p:k='v'>t</r>", "<r k=\"v\">t</r>")]
         public void RemoveAllNamespaces_LeafKeepsValueAndAttributes_ParentOnlyChildren(string xml, string expected) =>
             Assert.Equal(expected, XDocument.Parse(xml).RemoveAllNamespaces().Root.ToString(SaveOptions.DisableFormatting));
 
