@@ -117,24 +117,17 @@ namespace PatchWizard.Tests.TelerikEditors
             Assert.Contains("ShowDialog", host.Log);
         }
 
-        [Fact]
-        public void TheFilterEditor_ThrowsOnASelectionThatIsNoGallery()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ASelectionThatIsNoGallery_IsIgnored(bool filter)
         {
-            var (editor, instance, items) = Make(true, null);
-            Host host = new Host { Instance = instance, PrimarySelection = new RadItem() };
-
-            Assert.Throws<InvalidCastException>(() => editor.EditValue(host, host, items));
-        }
-
-        [Fact]
-        public void TheGroupEditor_IgnoresASelectionThatIsNoGallery()
-        {
-            var (editor, instance, items) = Make(false, null);
+            var (editor, instance, items) = Make(filter, null);
             Host host = new Host { Instance = instance, PrimarySelection = new RadItem() };
 
             Assert.Same(items, editor.EditValue(host, host, items));
 
-            Assert.Null(((RadGalleryGroupItem)instance).Owner);
+            Assert.Null(filter ? ((RadGalleryGroupFilter)instance).Owner : ((RadGalleryGroupItem)instance).Owner);
             Assert.Empty(host.Log);
         }
 

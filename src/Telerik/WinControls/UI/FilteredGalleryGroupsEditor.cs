@@ -45,9 +45,9 @@ namespace Telerik.WinControls.UI {
                 if (itemOwnerCollection == null || instance == null) {
                     return value;
                 }
-                // A filter with no owner takes the designer's primary selection as its owner; this
-                // cast is unchecked, so a selection that is not a gallery element throws here.
-                if (instance.Owner == null && service3 != null && service3.PrimarySelection != null) {
+                // A filter with no owner takes the designer's primary selection as its owner, but
+                // only when that selection is a gallery element, so other selections leave it null.
+                if (instance.Owner == null && service3 != null && service3.PrimarySelection != null && service3.PrimarySelection is RadGalleryElement) {
                     instance.Owner = (RadGalleryElement)service3.PrimarySelection;
                 }
                 radGroupElement = instance.Owner;
