@@ -415,10 +415,11 @@ namespace PatchWizard
 
         private static void CheckWindowsVersion()
         {
-            var managementObjectSearcher = new ManagementObjectSearcher("SELECT * FROM win32_operatingsystem");
+            using var managementObjectSearcher = new ManagementObjectSearcher("SELECT * FROM win32_operatingsystem");
+            using var managementObjects = managementObjectSearcher.Get();
             string version = "";
 
-            foreach (var managementBaseObject in managementObjectSearcher.Get())
+            foreach (var managementBaseObject in managementObjects)
             {
                 version = managementBaseObject["Version"].ToString();
             }

@@ -10,7 +10,7 @@ using System.Xml.Linq;
 
 namespace System.Management
 {
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly string _query;
 
@@ -40,9 +40,16 @@ namespace System.Management
                 .Select(e => new ManagementBaseObject(e.Attributes().ToDictionary(a => a.Name.LocalName, a => a.Value)))
                 .ToList());
         }
+
+        /// <summary>
+        /// The repository file is read and closed in Get, so there is nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObjectCollection : IEnumerable<ManagementBaseObject>
+    public class ManagementObjectCollection : IEnumerable<ManagementBaseObject>, IDisposable
     {
         private readonly IEnumerable<ManagementBaseObject> _objects;
 
@@ -54,6 +61,13 @@ namespace System.Management
         public IEnumerator<ManagementBaseObject> GetEnumerator() => _objects.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        /// <summary>
+        /// The instances are plain values, so there is nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 
     public class ManagementBaseObject

@@ -15,10 +15,11 @@ namespace PatchWizard.Utilities
         /// </summary>
         public static List<(string ClientComputerName, string ClientUserName)> GetAmSmbOpenedInstances()
         {
-            var searcher = new ManagementObjectSearcher(@"root\Microsoft\Windows\SMB", "SELECT * FROM MSFT_SmbOpenFile");
+            using var searcher = new ManagementObjectSearcher(@"root\Microsoft\Windows\SMB", "SELECT * FROM MSFT_SmbOpenFile");
+            using var files = searcher.Get();
 
             // Path is a Windows path, so the file name is what follows the last backslash.
-            return searcher.Get().Cast<ManagementBaseObject>()
+            return files.Cast<ManagementBaseObject>()
                 .Where(file => file["Path"] is string path && AmExecutables.Contains(path.Substring(path.LastIndexOf('\\') + 1), StringComparer.OrdinalIgnoreCase))
                 .Select(file => ((string)file["ClientComputerName"], (string)file["ClientUserName"]))
                 .Distinct()
