@@ -30,15 +30,13 @@ namespace PatchWizard.Tests.AutomationMachine
                 File.SetLastWriteTimeUtc(t.File("other.txt", "y\n"), System.DateTime.UtcNow.AddHours(1));
                 var log = t.File("a.log", "one\n\ntwo\n");
                 File.SetLastWriteTimeUtc(log, System.DateTime.UtcNow.AddMinutes(1));
-                var tail = Tail(t);
-                try
+                using (var tail = Tail(t))
                 {
                     tail.Start();
                     Assert.Equal(new[] { "one", "two" }, Next());
                     File.AppendAllText(log, "three\n");
                     Assert.Equal(new[] { "three" }, Next());
                 }
-                finally { tail.Stop(); tail.Dispose(); }
             }
         }
 
@@ -48,15 +46,13 @@ namespace PatchWizard.Tests.AutomationMachine
             using (var t = new TempDir())
             {
                 var log = t.File("a.log", "first line\nsecond line\n");
-                var tail = Tail(t);
-                try
+                using (var tail = Tail(t))
                 {
                     tail.Start();
                     Next();
                     File.WriteAllText(log, "new\n");
                     Assert.Equal(new[] { "new" }, Next());
                 }
-                finally { tail.Stop(); tail.Dispose(); }
             }
         }
 
@@ -66,15 +62,13 @@ namespace PatchWizard.Tests.AutomationMachine
             using (var t = new TempDir())
             {
                 var log = t.File("a.log", "one\n");
-                var tail = Tail(t);
-                try
+                using (var tail = Tail(t))
                 {
                     tail.Start();
                     File.Delete(log);
                     t.File("b.log", "two\n");
                     Assert.Equal(new[] { "two" }, Next("b.log"));
                 }
-                finally { tail.Stop(); tail.Dispose(); }
             }
         }
 
