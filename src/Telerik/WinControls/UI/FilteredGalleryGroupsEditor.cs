@@ -27,19 +27,19 @@ namespace Telerik.WinControls.UI {
             // Without a provider there are no designer services to open the dialog or record the
             // change, so the value is handed back untouched.
             if (provider != null) {
-                IWindowsFormsEditorService service1 = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
-                ITypeDiscoveryService service2 = (ITypeDiscoveryService)provider.GetService(typeof(ITypeDiscoveryService));
+                IWindowsFormsEditorService editorService = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
+                ITypeDiscoveryService typeDiscoveryService = (ITypeDiscoveryService)provider.GetService(typeof(ITypeDiscoveryService));
                 IDesignerHost host = (IDesignerHost)provider.GetService(typeof(IDesignerHost));
                 IComponentChangeService componentChangeSvc = (IComponentChangeService)provider.GetService(typeof(IComponentChangeService));
-                ISelectionService service3 = (ISelectionService)provider.GetService(typeof(ISelectionService));
+                ISelectionService selectionService = (ISelectionService)provider.GetService(typeof(ISelectionService));
                 // The editor service is the only one required before continuing; the dialog cannot
                 // be shown without it.
-                if (service1 == null) {
+                if (editorService == null) {
                     return value;
                 }
                 RadItemOwnerCollection itemOwnerCollection = value as RadItemOwnerCollection;
                 RadGalleryGroupFilter instance = context.Instance as RadGalleryGroupFilter;
-                RadGalleryElement radGroupElement = null;
+                RadGalleryElement galleryElement = null;
                 // Both the edited value and the edited component must have the expected types,
                 // otherwise the value is returned unchanged.
                 if (itemOwnerCollection == null || instance == null) {
@@ -47,13 +47,13 @@ namespace Telerik.WinControls.UI {
                 }
                 // A filter with no owner takes the designer's primary selection as its owner, but
                 // only when that selection is a gallery element, so other selections leave it null.
-                if (instance.Owner == null && service3 != null && service3.PrimarySelection != null && service3.PrimarySelection is RadGalleryElement) {
-                    instance.Owner = (RadGalleryElement)service3.PrimarySelection;
+                if (instance.Owner == null && selectionService != null && selectionService.PrimarySelection != null && selectionService.PrimarySelection is RadGalleryElement) {
+                    instance.Owner = (RadGalleryElement)selectionService.PrimarySelection;
                 }
-                radGroupElement = instance.Owner;
+                galleryElement = instance.Owner;
                 // With no owner still set, the dialog has no gallery to list items from, so
                 // nothing is edited.
-                if (radGroupElement == null) {
+                if (galleryElement == null) {
                     return value;
                 }
                 // The dialog is created once and reused on later edits by this editor instance.
@@ -63,10 +63,10 @@ namespace Telerik.WinControls.UI {
                 // Changing must be raised before the dialog alters anything so the designer can
                 // record the old state for undo; componentChangeSvc is used without a null check.
                 componentChangeSvc.OnComponentChanging(context.Instance, TypeDescriptor.GetProperties(context.Instance)["Items"]);
-                this.filteredItemsUI.Start(service1, service2, host, itemOwnerCollection, instance, radGroupElement);
+                this.filteredItemsUI.Start(editorService, typeDiscoveryService, host, itemOwnerCollection, instance, galleryElement);
                 // Only OK commits; on Cancel no Changed notification follows the Changing one, and
                 // the original value is returned.
-                if (service1.ShowDialog(this.filteredItemsUI) == DialogResult.OK) {
+                if (editorService.ShowDialog(this.filteredItemsUI) == DialogResult.OK) {
                     this.filteredItemsUI.End();
                     value = this.filteredItemsUI.Value;
                     // Changed after End tells the designer the Items property now differs, so the

@@ -27,32 +27,32 @@ namespace Telerik.WinControls.UI {
             // Without a provider there are no designer services to open the dialog or record the
             // change, so the value is handed back untouched.
             if (provider != null) {
-                IWindowsFormsEditorService service1 = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
-                ITypeDiscoveryService service2 = (ITypeDiscoveryService)provider.GetService(typeof(ITypeDiscoveryService));
+                IWindowsFormsEditorService editorService = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
+                ITypeDiscoveryService typeDiscoveryService = (ITypeDiscoveryService)provider.GetService(typeof(ITypeDiscoveryService));
                 IDesignerHost host = (IDesignerHost)provider.GetService(typeof(IDesignerHost));
                 IComponentChangeService componentChangeSvc = (IComponentChangeService)provider.GetService(typeof(IComponentChangeService));
-                ISelectionService service3 = (ISelectionService)provider.GetService(typeof(ISelectionService));
-                if (service1 == null) {
+                ISelectionService selectionService = (ISelectionService)provider.GetService(typeof(ISelectionService));
+                if (editorService == null) {
                     return value;
                 }
                 RadItemOwnerCollection itemOwnerCollection = value as RadItemOwnerCollection;
                 // Unlike the filter editor, the edited component here must be a gallery group
                 // item.
                 RadGalleryGroupItem instance = context.Instance as RadGalleryGroupItem;
-                RadGalleryElement radGroupElement = null;
+                RadGalleryElement galleryElement = null;
                 if (itemOwnerCollection == null || instance == null) {
                     return value;
                 }
                 // An unowned group adopts the primary selection as owner, but only when that
                 // selection is a gallery element, so other selections leave the owner null.
-                if (instance.Owner == null && service3 != null && service3.PrimarySelection != null && service3.PrimarySelection is RadGalleryElement) {
-                    instance.Owner = (RadGalleryElement)service3.PrimarySelection;
+                if (instance.Owner == null && selectionService != null && selectionService.PrimarySelection != null && selectionService.PrimarySelection is RadGalleryElement) {
+                    instance.Owner = (RadGalleryElement)selectionService.PrimarySelection;
                 }
 
-                radGroupElement = instance.Owner;
+                galleryElement = instance.Owner;
                 // With no owner the dialog has no gallery to list items from, so the value is
                 // returned unchanged.
-                if (radGroupElement == null) {
+                if (galleryElement == null) {
                     return value;
                 }
                 // The dialog is created once and reused on later edits by this editor instance.
@@ -62,10 +62,10 @@ namespace Telerik.WinControls.UI {
                 // Changing must come before the dialog edits anything so the designer can snapshot
                 // Items for undo; componentChangeSvc is used without a null check.
                 componentChangeSvc.OnComponentChanging(context.Instance, TypeDescriptor.GetProperties(context.Instance)["Items"]);
-                this.groupedItemsUI.Start(service1, service2, host, itemOwnerCollection, instance, radGroupElement);
+                this.groupedItemsUI.Start(editorService, typeDiscoveryService, host, itemOwnerCollection, instance, galleryElement);
                 // Only OK commits the selection; any other result returns the original value
                 // without a matching Changed call.
-                if (service1.ShowDialog(this.groupedItemsUI) == DialogResult.OK) {
+                if (editorService.ShowDialog(this.groupedItemsUI) == DialogResult.OK) {
                     this.groupedItemsUI.End();
                     value = this.groupedItemsUI.Value;
                     // Raising Changed after End marks the designer dirty so the new Items content
