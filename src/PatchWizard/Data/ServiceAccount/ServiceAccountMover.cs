@@ -82,19 +82,11 @@ namespace PatchWizard.Data.ServiceAccount
                     {
                         // A variable matches only when its Id is the service account variable and
                         // its ParentId is the plugin itself; the first such variable wins.
-                        var serviceAccountVariableElement = globalVariablesXmlDocument.Root.Elements(VariableXmlElement)
-                            .Select(item => new
-                            {
-                                item,
-                                idElement = item.Element(IdXmlElement)
-                            })
-                            .Select(a => new
-                            {
-                                a,
-                                parentIdElement = a.item.Element(ParentIdXmlElement)
-                            })
-                            .Where(a => a.a.idElement != null && a.parentIdElement != null && new Guid(a.a.idElement.Value) == WellKnown.Plugins.ActiveDirectory.ServiceAccountVariable.Id && new Guid(a.parentIdElement.Value) == WellKnown.Plugins.ActiveDirectory.Id)
-                            .Select(a => a.a.item)
+                        var serviceAccountVariableElement = (from item in globalVariablesXmlDocument.Root.Elements(VariableXmlElement)
+                            let idElement = item.Element(IdXmlElement)
+                            let parentIdElement = item.Element(ParentIdXmlElement)
+                            where idElement != null && parentIdElement != null && new Guid(idElement.Value) == WellKnown.Plugins.ActiveDirectory.ServiceAccountVariable.Id && new Guid(parentIdElement.Value) == WellKnown.Plugins.ActiveDirectory.Id
+                            select item)
                             .FirstOrDefault();
 
                         if (serviceAccountVariableElement != null)
