@@ -26,9 +26,9 @@ namespace PatchWizard.Data
                 // Without overwrite an existing file is left untouched and silently skipped rather
                 // than raising an IOException.
                 if(overwrite)
-                    ZipFileExtensions.ExtractToFile(entry, destination, true);
+                    entry.ExtractToFile(destination, true);
                 else if (!File.Exists(destination))
-                    ZipFileExtensions.ExtractToFile(entry, destination);
+                    entry.ExtractToFile(destination);
             }
         }
     }
