@@ -8,7 +8,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 using System.Management;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using PatchWizard.Utilities;
@@ -233,10 +232,6 @@ namespace PatchWizard
                     LoadingMode = true;
                     try
                     {
-                        var cts = new CancellationTokenSource();
-                        // The token source is cancelled at once but passed nowhere, so it has no
-                        // effect on LoadData.
-                        cts.Cancel();
                         await LoadData();
                     }
                     catch (RegistryKeyNotFoundException)
@@ -498,7 +493,7 @@ namespace PatchWizard
                         UpdateItemType highestRankingEnvironmentType = (UpdateItemType)environmentsOfDtap.Where(row => ((PatchDataGridRow)row.DataBoundItem).Type != UpdateItemType.EnvironmentManager && ((PatchDataGridRow)row.DataBoundItem).Type != UpdateItemType.Template && ((PatchDataGridRow)row.DataBoundItem).Type != UpdateItemType.Web && (bool)row.Cells["IsChecked"].Value).OrderByDescending(row => (UpdateItemType)row.Cells["Type"].Value).First().Cells["Type"].Value;
 
                         // rows that are between the lowest and highest ranking type and the tenant has outdated versions of it.
-                        List<GridViewRowInfo> checkedLowerRankedIcomingUpdateTypesRows = environmentsOfDtap.Where(row => ((UpdateItemType)row.Cells["Type"].Value >= lowestRankingEnvironmentType) && ((UpdateItemType)row.Cells["Type"].Value < highestRankingEnvironmentType) == true && ((Version)row.Cells["Version"].Value < _dataManager.PatchEnvironmentVersion)).ToList();
+                        List<GridViewRowInfo> checkedLowerRankedIcomingUpdateTypesRows = environmentsOfDtap.Where(row => ((UpdateItemType)row.Cells["Type"].Value >= lowestRankingEnvironmentType) && ((UpdateItemType)row.Cells["Type"].Value < highestRankingEnvironmentType) && ((Version)row.Cells["Version"].Value < _dataManager.PatchEnvironmentVersion)).ToList();
 
                         List<GridViewRowInfo> environmentsBeingUpdated = environmentsOfDtap.Where(row => (bool)row.Cells["IsChecked"].Value && (UpdateItemType)row.Cells["Type"].Value == highestRankingEnvironmentType).ToList();
 
@@ -544,11 +539,11 @@ namespace PatchWizard
             // The header checkbox mirrors the staged rows only; Environment Manager, Web Portal
             // and template rows are left out. The flag stops this assignment from re-entering the
             // header toggle handler and overwriting every row.
-            GridViewCheckBoxColumn headerCell = gridViewEnvironments.Columns["IsChecked"] as GridViewCheckBoxColumn;
+            GridViewCheckBoxColumn isCheckedColumn = gridViewEnvironments.Columns["IsChecked"] as GridViewCheckBoxColumn;
             _preventFiringHeaderCellToggleStateChanged = true;
             // All() over no staged rows is true, so with no staged environments the header shows
             // checked.
-            headerCell.Checked = ((gridViewEnvironments.Rows.Where(r => ((PatchDataGridRow)r.DataBoundItem).Type != UpdateItemType.EnvironmentManager && ((PatchDataGridRow)r.DataBoundItem).Type != UpdateItemType.Template && ((PatchDataGridRow)r.DataBoundItem).Type != UpdateItemType.Web).All(r => (bool)r.Cells["IsChecked"].Value)) ? ToggleState.On : ToggleState.Off);
+            isCheckedColumn.Checked = ((gridViewEnvironments.Rows.Where(r => ((PatchDataGridRow)r.DataBoundItem).Type != UpdateItemType.EnvironmentManager && ((PatchDataGridRow)r.DataBoundItem).Type != UpdateItemType.Template && ((PatchDataGridRow)r.DataBoundItem).Type != UpdateItemType.Web).All(r => (bool)r.Cells["IsChecked"].Value)) ? ToggleState.On : ToggleState.Off);
             _preventFiringHeaderCellToggleStateChanged = false;
         }
 
