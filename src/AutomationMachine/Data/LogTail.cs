@@ -140,7 +140,7 @@ namespace AutomationMachine.Data
         /// <returns></returns>
         private async Task<List<string>> ReadLines(string filePath)
         {
-            var lines = new List<string>(); ;
+            var lines = new List<string>();
             // A file deleted or locked before it is opened gives no lines.
             try
             {

@@ -115,7 +115,7 @@ namespace AutomationMachine.Data
             using var regKey = regKeyHKey.OpenSubKey(keyParts[1]) ?? throw new IOException($"Registry key {fullKey} does not exist");
 
             // Get handle
-            var intPtr = regKey.Handle.DangerousGetHandle();
+            var keyHandle = regKey.Handle.DangerousGetHandle();
 
             UInt32 subKeys;
             UInt32 maxSubKeyLength;
@@ -126,7 +126,7 @@ namespace AutomationMachine.Data
             UInt32 securityDescriptor;
             Int64 lastWriteTime;
             // A failed query throws with its Win32 error code.
-            var result = RegQueryInfoKey(new UIntPtr((ulong)intPtr.ToInt64()), out _classStr, ref _classSize,
+            var result = RegQueryInfoKey(new UIntPtr((ulong)keyHandle.ToInt64()), out _classStr, ref _classSize,
                 IntPtr.Zero, out subKeys, out maxSubKeyLength, out maxClassLength, out values, out maxValueNameLength,
                 out maxValueLength, out securityDescriptor, out lastWriteTime);
             if (result != 0)

@@ -8,27 +8,27 @@ namespace AutomationMachine.Data
     /// </summary>
     public static class XmlExtensions
     {
-        private static XElement RemoveAllNamespaces(XElement xmlDocument)
+        private static XElement RemoveAllNamespaces(XElement element)
         {
             // Leaf elements keep their value and attributes, by local name and without the xmlns
             // declarations.
-            if (!xmlDocument.HasElements)
+            if (!element.HasElements)
             {
-                var xElement = new XElement(xmlDocument.Name.LocalName)
+                var leaf = new XElement(element.Name.LocalName)
                 {
-                    Value = xmlDocument.Value
+                    Value = element.Value
                 };
 
-                foreach (var attribute in xmlDocument.Attributes().Where(a => !a.IsNamespaceDeclaration))
+                foreach (var attribute in element.Attributes().Where(a => !a.IsNamespaceDeclaration))
                 {
-                    xElement.Add(new XAttribute(attribute.Name.LocalName, attribute.Value));
+                    leaf.Add(new XAttribute(attribute.Name.LocalName, attribute.Value));
                 }
 
-                return xElement;
+                return leaf;
             }
             // Non-leaf elements keep only their child elements. Their attributes and direct text
             // are dropped.
-            return new XElement(xmlDocument.Name.LocalName, xmlDocument.Elements().Select(RemoveAllNamespaces));
+            return new XElement(element.Name.LocalName, element.Elements().Select(RemoveAllNamespaces));
         }
 
         public static XDocument RemoveAllNamespaces(this XDocument document)
